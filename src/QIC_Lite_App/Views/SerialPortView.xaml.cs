@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace VelveNor.App.Views;
+
+public partial class SerialPortView : UserControl
+{
+    public SerialPortView()
+    {
+        InitializeComponent();
+    }
+}
