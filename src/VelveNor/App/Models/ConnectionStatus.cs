@@ -1,0 +1,9 @@
+namespace VelveNor.App.Models;
+
+public enum ConnectionStatus
+{
+    Disconnected,
+    Connecting,
+    Connected,
+    Listening
+}

@@ -1,0 +1,9 @@
+namespace VelveNor.App.Models;
+
+public enum MessageDirection
+{
+    Rx,
+    Tx,
+    Info,
+    Error
+}
