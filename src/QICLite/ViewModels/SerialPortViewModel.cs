@@ -88,7 +88,7 @@ public partial class SerialPortViewModel : CommunicationPageViewModelBase
     {
         if (!_serial.IsOpen) { StatusMessage = "Serial port is not open."; return; }
         var prepared = PrepareOutgoing(SelectedTemplate?.Content ?? MessageToSend, SelectedEncoding, SelectedTemplate?.LineEnding ?? "None");
-        if (!prepared.Ok) { MessageBox.Show(prepared.Error, "QIC Lite", MessageBoxButton.OK, MessageBoxImage.Warning); return; }
+        if (!prepared.Success) { MessageBox.Show(prepared.Error, "QIC Lite", MessageBoxButton.OK, MessageBoxImage.Warning); return; }
         _serial.Send(prepared.Payload);
         AppendTx(_serial.PortName, prepared.Payload, SelectedEncoding);
     }

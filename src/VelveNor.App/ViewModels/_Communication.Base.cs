@@ -90,7 +90,7 @@ public abstract partial class CommunicationPageViewModelBase : ObservableObject
         return HexDisplay ? HexHelper.ToHexString(data, " ") : EncodingHelper.GetEncoding(encodingName).GetString(data);
     }
 
-    protected (bool Success, byte[] Payload, string Error) PrepareOutgoing(string text, string encodingName, string lineEnding)
+    protected (bool Success, byte[] Payload, string Error) PrepareOutgoing(string text, string encodingName, string lineEnding = "None")
     {
         if (HexSend)
         {

@@ -67,9 +67,9 @@ public partial class UdpViewModel : CommunicationPageViewModelBase
         var prepared = PrepareOutgoing(SelectedTemplate?.Content ?? MessageToSend, SelectedEncoding, SelectedTemplate?.LineEnding ?? "None");
         if (!prepared.Success) { System.Windows.MessageBox.Show(prepared.Error, "RALNOVAN Lite", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning); return; }
 
-        await _udp.SendAsync(RemoteHost, remotePort, prepared.Bytes, Broadcast);
+        await _udp.SendAsync(RemoteHost, remotePort, prepared.Payload, Broadcast);
         var endpoint = $"{RemoteHost}:{remotePort}";
-        AppendTx(endpoint, prepared.Bytes, SelectedEncoding);
+        AppendTx(endpoint, prepared.Payload, SelectedEncoding);
     }
 
     [RelayCommand]
