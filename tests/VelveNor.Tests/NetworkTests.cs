@@ -10,7 +10,7 @@ namespace VelveNor.Tests;
 
 public class NetworkTests
 {
-    private static int FreePort(SocketType type = SocketType.Stream)
+    internal static int FreePort(SocketType type = SocketType.Stream)
     {
         using var socket = new Socket(AddressFamily.InterNetwork, type, type == SocketType.Stream ? ProtocolType.Tcp : ProtocolType.Udp);
         socket.Bind(new IPEndPoint(IPAddress.Loopback, 0));
