@@ -69,8 +69,8 @@ public class ShellTests
         _settings.Current.ConfirmBeforeExitIfConnected = false;
         Assert.False(_vm.ShouldConfirmExit());
 
-        await _tcpServer.StopAsync();
         await _tcpClient.DisconnectAsync();
+        await _tcpServer.StopAsync();
         _vm.RefreshStatus();
         Assert.Equal("Ready", _vm.GlobalStatus);
     }

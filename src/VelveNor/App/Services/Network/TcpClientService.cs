@@ -68,7 +68,7 @@ public sealed class TcpClientService : ITcpClientService
         try
         {
             int read;
-            while ((read = await client.GetStream().ReadAsync(buffer)) > 0)
+            while ((read = await client.GetStream().ReadAsync(buffer).ConfigureAwait(false)) > 0)
                 DataReceived?.Invoke(this, buffer[..read]);
             message = "Connection closed by remote host.";
         }

@@ -86,7 +86,7 @@ public sealed class TcpServerService : ITcpServerService
             TcpClient client;
             try
             {
-                client = await listener.AcceptTcpClientAsync();
+                client = await listener.AcceptTcpClientAsync().ConfigureAwait(false);
             }
             catch (Exception)
             {
@@ -106,7 +106,7 @@ public sealed class TcpServerService : ITcpServerService
         try
         {
             int read;
-            while ((read = await client.GetStream().ReadAsync(buffer)) > 0)
+            while ((read = await client.GetStream().ReadAsync(buffer).ConfigureAwait(false)) > 0)
                 DataReceived?.Invoke(this, new TcpServerClientEventArgs { ClientId = info.Id, Endpoint = info.Display, Data = buffer[..read] });
         }
         catch (Exception)

@@ -65,7 +65,7 @@ public sealed class UdpService : IUdpService
         {
             try
             {
-                var result = await listener.ReceiveAsync();
+                var result = await listener.ReceiveAsync().ConfigureAwait(false);
                 DataReceived?.Invoke(this, new UdpDataReceivedEventArgs
                 {
                     SenderIp = result.RemoteEndPoint.Address.ToString(),
