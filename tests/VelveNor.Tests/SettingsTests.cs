@@ -34,7 +34,7 @@ public class SettingsTests
     }
 
     [Fact]
-    public void Reset_brings_the_defaults_back()
+    public void Reset_brings_the_defaults_back_onto_the_page()
     {
         var vm = new SettingsViewModel(_service);
         vm.MaxLogLineCount = 10;
@@ -42,7 +42,6 @@ public class SettingsTests
         vm.SaveCommand.Execute(null);
 
         vm.ResetCommand.Execute(null);
-        vm.LoadFromCurrentCommand.Execute(null);
         Assert.Equal((5000, 5002, "Light"), (vm.MaxLogLineCount, vm.UdpRemotePort, vm.Theme));
 
         var fresh = new SettingsService();

@@ -1,3 +1,4 @@
+using VelveNor.App.Helpers;
 using VelveNor.App.Services.Templates;
 using VelveNor.App.ViewModels;
 using Xunit;
@@ -9,10 +10,14 @@ public class TemplatesTests
     public TemplatesTests() => TempConfig.Use();
 
     [Fact]
-    public void Defaults_appear_on_first_use()
+    public void Defaults_appear_on_first_use_and_an_unreadable_file_is_not_overwritten()
     {
         var vm = new MessageTemplatesViewModel(new MessageTemplateService());
         Assert.Equal(["Simple Hello", "Status Request", "CRLF Command Example", "HEX Example"], vm.Templates.Select(t => t.Name));
+
+        File.WriteAllText(FilePathHelper.TemplatesPath, "[{ broken");
+        Assert.Equal(4, new MessageTemplateService().GetAll().Count);
+        Assert.Equal("[{ broken", File.ReadAllText(FilePathHelper.TemplatesPath));
     }
 
     [Fact]

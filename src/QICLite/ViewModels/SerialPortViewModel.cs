@@ -87,7 +87,7 @@ public partial class SerialPortViewModel : CommunicationPageViewModelBase
     private void Send()
     {
         if (!_serial.IsOpen) { StatusMessage = "Serial port is not open."; return; }
-        var prepared = PrepareOutgoing(SelectedTemplate?.Content ?? MessageToSend, SelectedEncoding, SelectedTemplate?.LineEnding ?? "None");
+        var prepared = PrepareOutgoing(string.IsNullOrEmpty(MessageToSend) ? SelectedTemplate?.Content ?? MessageToSend : MessageToSend, SelectedEncoding, SelectedTemplate?.LineEnding ?? "None");
         if (!prepared.Success) { MessageBox.Show(prepared.Error, "QIC Lite", MessageBoxButton.OK, MessageBoxImage.Warning); return; }
         _serial.Send(prepared.Payload);
         AppendTx(_serial.PortName, prepared.Payload, SelectedEncoding);

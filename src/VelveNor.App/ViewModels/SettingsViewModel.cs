@@ -194,6 +194,7 @@ namespace VelveNor.App.ViewModels
         private void Reset()
         {
             _settings.ResetToDefault();
+            LoadFromCurrentImpl();
         }
     }
 }

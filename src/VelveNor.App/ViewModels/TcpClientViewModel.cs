@@ -104,8 +104,8 @@ public partial class TcpClientViewModel : CommunicationPageViewModelBase
     [RelayCommand]
     private async Task DisconnectAsync()
     {
-        _reconnectCts?.Cancel();
         await _client.DisconnectAsync();
+        _reconnectCts?.Cancel();
     }
 
     /// <summary>Ping target host với timeout 3s, kết quả ghi vào StatusMessage.</summary>
@@ -144,7 +144,7 @@ public partial class TcpClientViewModel : CommunicationPageViewModelBase
             return;
         }
 
-        var content = SelectedTemplate?.Content ?? MessageToSend;
+        var content = string.IsNullOrEmpty(MessageToSend) ? SelectedTemplate?.Content ?? MessageToSend : MessageToSend;
         var lineEnding = SelectedTemplate?.LineEnding ?? SelectedLineEnding;
         var hexMode = (SelectedTemplate?.Format.Equals("HEX", StringComparison.OrdinalIgnoreCase) ?? false)
             || HexSend;

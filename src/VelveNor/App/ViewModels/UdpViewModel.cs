@@ -64,7 +64,7 @@ public partial class UdpViewModel : CommunicationPageViewModelBase
             return;
         }
 
-        var prepared = PrepareOutgoing(SelectedTemplate?.Content ?? MessageToSend, SelectedEncoding, SelectedTemplate?.LineEnding ?? "None");
+        var prepared = PrepareOutgoing(string.IsNullOrEmpty(MessageToSend) ? SelectedTemplate?.Content ?? MessageToSend : MessageToSend, SelectedEncoding, SelectedTemplate?.LineEnding ?? "None");
         if (!prepared.Success) { System.Windows.MessageBox.Show(prepared.Error, "RALNOVAN Lite", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning); return; }
 
         await _udp.SendAsync(RemoteHost, remotePort, prepared.Payload, Broadcast);

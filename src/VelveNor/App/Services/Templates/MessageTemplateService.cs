@@ -72,6 +72,8 @@ public sealed class MessageTemplateService : IMessageTemplateService
         }
         catch
         {
+            _templates.AddRange(DefaultTemplates());
+            return;
         }
         EnsureDefaults();
     }
