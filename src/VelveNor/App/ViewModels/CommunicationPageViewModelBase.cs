@@ -60,7 +60,7 @@ public abstract partial class CommunicationPageViewModelBase : ObservableObject
     protected void AppendRx(string endpoint, byte[] data, string encodingName)
     {
         // Treat the whole incoming chunk as one packet: render it and append ONE history line.
-        // (Per-character lines are impractical for cycving/high-frequency real-time data.)
+        // (Per-character lines are impractical for cyclic/high-frequency real-time data.)
         var content = FormatPayload(data, encodingName);
         var line = ShowTimestamp ? $"[{DateTimeHelper.FormatTimestamp(DateTime.Now)}] {content}" : content;
         lock (_textSync)
